@@ -2,7 +2,6 @@ namespace PRIRONOR.Spectra.DdkWrapper
 {
     using PRIRONOR.Spectra.Communication.Can;
     using PRIRONOR.Spectra.OperatingSystemInterface;
-    using PRIRONOR.Spectra.Persistent;
 
 #pragma warning disable 1591
     /// <summary>

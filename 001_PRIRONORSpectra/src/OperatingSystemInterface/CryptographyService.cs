@@ -14,11 +14,11 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
         /// <returns>The session handle.  It can be <c>null</c> or be invalid.</returns>
         public ICryptographySession OpenSession()
         {
-            IntPtr sessionHandle = SharedNativeMethods.OssCryptOpenSession();
+            IntPtr sessionHandle = NativeMethods.OssCryptOpenSession();
 
             // Only InvalidHandleValue maps to null. Any other value, IntPtr.Zero included, is
             // wrapped in a session.
-            if (sessionHandle.Equals(SharedNativeMethods.InvalidHandleValue))
+            if (sessionHandle.Equals(NativeConstants.INVALID_HANDLE_VALUE))
                 return null;
             
             return new CryptographySession(sessionHandle);
@@ -30,7 +30,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
         public SecurityStatus AnalyzeSecurityStatus()
         {
             int status;
-            bool result = SharedNativeMethods.OssCryptAnalyzeSecurityStatus(out status);
+            bool result = NativeMethods.OssCryptAnalyzeSecurityStatus(out status);
 
             // A failed native call is reported as Corrupt, the same as status 2.
             if (!result)
@@ -74,7 +74,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
                     break;
             }
 
-            bool result = SharedNativeMethods.OssCryptVerifyKeyContainer(keyFilePath, nativeKeyType, out formatStatus);
+            bool result = NativeMethods.OssCryptVerifyKeyContainer(keyFilePath, nativeKeyType, out formatStatus);
 
             if (!result)
                 return false;

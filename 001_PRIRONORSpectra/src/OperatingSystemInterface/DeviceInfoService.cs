@@ -159,7 +159,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
                     bool success = DdkWrapper.NativeMethods.OssInfoGetPlatformName(builder, ref capacity);
                     // Only an insufficient-buffer failure leads to a retry. Any other error falls
                     // through to the throw below.
-                    if (!success && Marshal.GetLastWin32Error() == Errors.InsufficientBuffer)
+                    if (!success && Marshal.GetLastWin32Error() == DdkWrapper.NativeErrorCode.InsufficientBuffer)
                     {
                         // The capacity returned by the first call sizes the buffer. The second
                         // call then fills it.

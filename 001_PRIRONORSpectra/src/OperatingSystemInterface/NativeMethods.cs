@@ -102,7 +102,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
         {
             // -1 waits forever. Only 0 (the mutex was acquired) counts as locked; any other result
             // makes the caller skip the native call.
-            uint result = DdkWrapper.NativeMethods.WaitForSingleObject(mutexFtdi, -1);
+            int result = DdkWrapper.NativeMethods.WaitForSingleObject(mutexFtdi, -1);
             return result == 0;
         }
 

@@ -71,7 +71,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
                 {
                     _queueExisted = false; // queue does not already exist
                 }
-                else if (error == PRIRONOR.Spectra.DdkWrapper.WellKnownConstants.ERROR_ALREADY_EXISTS)
+                else if (error == PRIRONOR.Spectra.DdkWrapper.NativeErrorCode.AlreadyExists)
                 {
                     _queueExisted = true; // queue connection made to previously created queue
                 }
@@ -276,7 +276,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
                 int error = Marshal.GetLastWin32Error();
                 // A timeout becomes TimeoutException so that callers can tell it apart from other
                 // native errors.
-                if (error == PRIRONOR.Spectra.DdkWrapper.WellKnownConstants.ERROR_TIMEOUT)
+                if (error == PRIRONOR.Spectra.DdkWrapper.NativeErrorCode.Timeout)
                 {
                     throw new System.TimeoutException();
                 }
@@ -320,7 +320,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
                 int error = Marshal.GetLastWin32Error();
                 // A timeout is raised as TimeoutException, and every other failure goes through
                 // the exception translator.
-                if (error == PRIRONOR.Spectra.DdkWrapper.WellKnownConstants.ERROR_TIMEOUT)
+                if (error == PRIRONOR.Spectra.DdkWrapper.NativeErrorCode.Timeout)
                 {
                     throw new System.TimeoutException();
                 }

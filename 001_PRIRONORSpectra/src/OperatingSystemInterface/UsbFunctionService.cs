@@ -39,7 +39,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
                 int numberOfAvailableLayouts = 0;
 
                 bool success = DdkWrapper.NativeMethods.OssUsbFnGetAvailableInputLocales(availableLayouts, ref numberOfAvailableLayouts);
-                if (!success && Marshal.GetLastWin32Error() == Errors.InsufficientBuffer)
+                if (!success && Marshal.GetLastWin32Error() == DdkWrapper.NativeErrorCode.InsufficientBuffer)
                 {
                     availableLayouts = new int[numberOfAvailableLayouts];
                     success = DdkWrapper.NativeMethods.OssUsbFnGetAvailableInputLocales(availableLayouts, ref numberOfAvailableLayouts);

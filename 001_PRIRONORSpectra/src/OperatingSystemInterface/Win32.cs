@@ -555,7 +555,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
 
         bool result;
         // Binding indexes are queried from 0 upward, and the loop ends at the first
-        // DeviceIoControl that fails. WIN32_NO_MORE_ITEMS is the normal end of the list and is not
+        // DeviceIoControl that fails. NoMoreItems is the normal end of the list and is not
         // logged.
         int index = 0;
         do
@@ -615,7 +615,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
                 "Query NDIS Media Status failed (Error={0})", lastWin32Error));
             }
           }
-          else if (lastWin32Error != NativeConstants.WIN32_NO_MORE_ITEMS)
+          else if (lastWin32Error != NativeErrorCode.NoMoreItems)
           {
             Logger.Error(string.Format(CultureInfo.InvariantCulture,
               "Query NDIS Binding Information failed (Error={0})", lastWin32Error));
