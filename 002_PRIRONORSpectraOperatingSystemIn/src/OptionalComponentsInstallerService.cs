@@ -26,9 +26,9 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
         public void InstallOptionalComponent(string componentRootDirectory)
         {
             string installReg = Path.Combine(componentRootDirectory, "install.reg");
-            // The trailing separator makes the prefix removal below leave a rooted target path,
-            // for example "X\Files\Windows\a.dll" becomes "\Windows\a.dll".
-            string filesDirectory = Path.Combine(componentRootDirectory, @"Files\"); // Must end with a directory separator
+            // The trailing separator makes the prefix removal below leave a path relative to the
+            // device root, for example "X\Files\Windows\a.dll" becomes "Windows\a.dll".
+            string filesDirectory = Path.Combine(componentRootDirectory, "Files") + Path.DirectorySeparatorChar; // Must end with a directory separator
 
             IEnumerable<string> installableFiles = Directory.Exists(filesDirectory) ? GetAllFiles(filesDirectory) : new List<string>();
             foreach (string installableFile in installableFiles)

@@ -100,6 +100,8 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
                 {
                     // Template values are ignored; every value currently on the key is exported.
                     string[] valueNames = key.GetValueNames();
+                    // Sorted so that the default value (@) comes first, where the file syntax wants it.
+                    Array.Sort(valueNames, StringComparer.Ordinal);
 
                     foreach (string name in valueNames)
                     {

@@ -60,6 +60,22 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
             _values.AddRange(collection);
         }
 
+        internal void AddValueNullable(RegistryValueEntry value)
+        {
+            if (value != null)
+            {
+                AddValue(value);
+            }
+        }
+
+        internal void AddValueRangeNullable(IEnumerable<RegistryValueEntry> collection)
+        {
+            if (collection != null)
+            {
+                AddValueRange(collection);
+            }
+        }
+
         #endregion
     }
 }
