@@ -475,15 +475,16 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
             value = (byte)(value & ~clrMask);
             value = (byte)(value | setMask);
 
+            // The cache is updated before the write, so a control that the write wakes reads the
+            // new byte, and even when the device could not be opened, so the next successful
+            // write carries this change.
+            _cbus[_serialNumber] = value;
+
             if (success)
             {
                 status = NativeMethods.FT_SetBitMode(_hFtdi, value, /* FT_BITMODE_CBUS_BITBANG */ 0x20);
                 Close();
             }
-
-            // The cache is updated even when the device could not be opened, so the next
-            // successful write carries this change.
-            _cbus[_serialNumber] = value;
 
             return status;
         }        
