@@ -14,6 +14,7 @@
  */
 #include <errno.h>
 #include <pthread.h>
+#include <stdarg.h>
 #include <stddef.h>
 #include <stdint.h>
 #include <stdio.h>
@@ -46,6 +47,49 @@ static const struct { const char *name; int connected; } Adapters[] = {
     { "WLAN1", 0 },
 };
 
+/* Board GPIO pins: id, name, type (GpioType: 1 Input, 2 Output, 3 InOut, 4 OutIn, 5 Reset, 6 Pwm),
+   then the power-on value, PWM speed, resolution, min, max, reset time and input mask. */
+static struct { int id; const char *name; int type, value, speed, resolution, min, max, reset_time, mask, edges, last_edge; } Pins[] = {
+    { 1, "GPIO1", 1, 0, 0, 0, 0, 1, 0, 0 },
+    { 2, "GPIO2", 2, 0, 0, 0, 0, 1, 0, 0 },
+    { 3, "GPIO3", 3, 0, 0, 0, 0, 1, 0, 0 },
+    { 4, "PWM1", 6, 0, 1000, 8, 0, 255, 0, 0 },
+    { 5, "RESET1", 5, 1, 0, 0, 0, 1, 100, 0 },
+};
+#define GPIO_DEVICE "GIO1:"
+
+/* Board: versions (major, minor, revision, build) and platform name. */
+static const int RomVersion[] = { 2, 1, 0, 5 }, OSImageVersion[] = { 3, 0, 2, 17 }, XldrVersion[] = { 1, 2, 0, 3 },
+    EBootVersion[] = { 1, 4, 0, 9 }, BspVersion[] = { 2, 0, 1, 12 }, OSVersion[] = { 7, 0, 3 };
+#define PLATFORM_NAME "SPECTRA-BOARD"
+
+/* Power-on state of the board driver. */
+static struct { int enabled, brightness_supported, min, max, brightness, speed, resolution; } backlight = { 1, 1, 0, 100, 80, 50, 1 };
+static struct { int brightness_supported, colors_supported, min, max, brightness, red, green, blue, speed, resolution; } status_light = { 1, 1, 0, 255, 255, 0, 255, 0, 10, 1 };
+static int audio_enabled = 1;
+static int boot_loader_image_disk_partition_offset = 2048;
+static int splash_visible = 1;
+
+/* Touch panel: versions of driver, configuration, firmware, boot loader and hardware; name, vendor
+   and product id; hard keys 1 to HARD_KEYS. */
+static const int TouchVersions[5][4] = { { 1, 0, 4, 0 }, { 2, 3, 0, 0 }, { 5, 1, 0, 22 }, { 1, 0, 0, 7 }, { 1, 2, 0, 0 } };
+#define TOUCH_NAME "SPECTRA-TOUCH"
+#define TOUCH_VENDOR_ID 0x0EEF
+#define TOUCH_PRODUCT_ID 0x7224
+#define HARD_KEYS 4
+static int touch_enabled = 1, hard_keys_enabled[HARD_KEYS + 1] = { 0, 1, 1, 1, 1 };
+
+/* USB function keyboard: connected, and its input locales (keyboard layouts). */
+static int keyboard_connected = 1;
+static const int KeyboardLocales[] = { 0x0409, 0x0407, 0x040C };
+
+/* Crypto engine: security status (0 disabled, 1 enabled, 2 corrupt) and the secret of the board's
+   default public key. A signature is a keyed checksum of the file, written to a signature file; a
+   file's signature is looked for beside it as "<file>.sig". Key containers are text files
+   "SPECTRA-KEY <type> <secret>" (type 0 RSA public, 1 RSA private). */
+static const int SecurityStatus = 1;
+static const uint64_t DefaultPublicKey = 0x5EC7A5B0A4D1E7F3ull;
+
 #define COUNT(a) ((int)(sizeof(a) / sizeof((a)[0])))
 
 /* ---- Win32 types and codes ---------------------------------------------------------------- */
@@ -62,6 +106,8 @@ typedef uint16_t WCHAR;
 #define WAIT_FAILED -1
 
 #define ERROR_FILE_NOT_FOUND 2
+#define ERROR_INVALID_DATA 13
+#define ERROR_BUSY 170
 #define ERROR_INVALID_HANDLE 6
 #define ERROR_NOT_SUPPORTED 50
 #define ERROR_INVALID_PARAMETER 87
@@ -71,6 +117,18 @@ typedef uint16_t WCHAR;
 #define ERROR_TIMEOUT 1460
 
 #define FAIL(code) (errno = (code), FALSE)
+#define SUCCEED() (errno = 0, TRUE)
+
+/* An action that nothing can read back: one line on standard error. */
+static void action(const char *format, ...)
+{
+    va_list arguments;
+    va_start(arguments, format);
+    fputs("device: ", stderr);
+    vfprintf(stderr, format, arguments);
+    fputc('\n', stderr);
+    va_end(arguments);
+}
 
 /* Copies a UTF-16 string into a plain C string (characters past 0x7f become '?'). */
 static void narrow(const WCHAR *text, char *out, size_t size)
@@ -84,7 +142,7 @@ static void narrow(const WCHAR *text, char *out, size_t size)
 
 /* ---- Kernel objects ----------------------------------------------------------------------- */
 
-enum kind { EVENT = 1, MUTEX, QUEUE, NOTIFICATION, NDISUIO, FTDI_HANDLE };
+enum kind { EVENT = 1, MUTEX, QUEUE, NOTIFICATION, NDISUIO, FTDI_HANDLE, SESSION, KEY };
 
 typedef struct message { struct message *next; int size, flags; unsigned char data[]; } message;
 
@@ -104,6 +162,9 @@ typedef struct object {
     HANDLE notify_queue;
     /* FTDI handle: the event set when a pin level changes */
     HANDLE ftdi_event;
+    /* crypto session: the assigned public key; key: its type and secret */
+    int has_public_key, key_type;
+    uint64_t secret;
 } object;
 
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
@@ -194,7 +255,7 @@ int WaitForMultipleObjects(int count, HANDLE *handles, BOOL wait_all, uint32_t m
                 return WAIT_OBJECT_0 + i;
             }
             object *o = get(handles[i], 0);
-            if (o == NULL || o->kind == NOTIFICATION || o->kind == NDISUIO || o->kind == FTDI_HANDLE) {
+            if (o == NULL || o->kind > QUEUE) {
                 pthread_mutex_unlock(&lock);
                 errno = ERROR_INVALID_HANDLE;
                 return WAIT_FAILED;
@@ -519,7 +580,7 @@ long RegFlushKey(uintptr_t key)
 {
     static const char *const Roots[] = { "HKEY_CLASSES_ROOT", "HKEY_CURRENT_USER", "HKEY_LOCAL_MACHINE", "HKEY_USERS" };
     if (key < 0x80000000u || key > 0x80000003u) return ERROR_INVALID_HANDLE;
-    fprintf(stderr, "device: RegFlushKey %s\n", Roots[key - 0x80000000u]);
+    action("RegFlushKey %s", Roots[key - 0x80000000u]);
     return 0;
 }
 
@@ -632,4 +693,529 @@ BOOL OssUsbGetDeviceInfo(const WCHAR *device_name, int *vid, int *pid, WCHAR *se
         }
     }
     return FAIL(ERROR_FILE_NOT_FOUND);
+}
+
+/* ---- Board driver (Dll): backlight, status light, power, control --------------------------- */
+
+static BOOL put_text(const char *text, WCHAR *out, int *length)
+{
+    int needed = (int)strlen(text) + 1;
+    if (out == NULL || *length < needed) {
+        *length = needed;
+        return FAIL(ERROR_INSUFFICIENT_BUFFER);
+    }
+    for (int c = 0; c < needed; c++) out[c] = (WCHAR)text[c];
+    *length = needed;
+    return SUCCEED();
+}
+
+static BOOL version(const int *parts, int *major, int *minor, int *revision, int *build)
+{
+    *major = parts[0];
+    *minor = parts[1];
+    *revision = parts[2];
+    if (build) *build = parts[3];
+    return SUCCEED();
+}
+
+BOOL OssBacklightEnabled(BOOL *enabled) { *enabled = backlight.enabled; return SUCCEED(); }
+BOOL OssBacklightEnable(void) { backlight.enabled = 1; return SUCCEED(); }
+BOOL OssBacklightDisable(void) { backlight.enabled = 0; return SUCCEED(); }
+
+BOOL OssBacklightInfo(BOOL *enabled, BOOL *brightness_supported, int *min, int *max)
+{
+    *enabled = backlight.enabled;
+    *brightness_supported = backlight.brightness_supported;
+    *min = backlight.min;
+    *max = backlight.max;
+    return SUCCEED();
+}
+
+BOOL OssBacklightBrightnessGet(int *brightness) { *brightness = backlight.brightness; return SUCCEED(); }
+BOOL OssBacklightBrightnessTarget(int *target) { *target = backlight.brightness; return SUCCEED(); }
+
+BOOL OssBacklightBrightnessSet(int brightness)
+{
+    if (brightness < backlight.min || brightness > backlight.max) return FAIL(ERROR_INVALID_PARAMETER);
+    backlight.brightness = brightness;
+    return SUCCEED();
+}
+
+BOOL OssBacklightConfigGet(int *speed, int *resolution) { *speed = backlight.speed; *resolution = backlight.resolution; return SUCCEED(); }
+BOOL OssBacklightConfigSet(int speed, int resolution) { backlight.speed = speed; backlight.resolution = resolution; return SUCCEED(); }
+
+BOOL OssStatusLightInfo(BOOL *brightness_supported, BOOL *colors_supported, int *min, int *max)
+{
+    *brightness_supported = status_light.brightness_supported;
+    *colors_supported = status_light.colors_supported;
+    *min = status_light.min;
+    *max = status_light.max;
+    return SUCCEED();
+}
+
+BOOL OssStatusLightBrightnessGet(int *brightness) { *brightness = status_light.brightness; return SUCCEED(); }
+
+BOOL OssStatusLightBrightnessSet(int brightness)
+{
+    if (brightness < status_light.min || brightness > status_light.max) return FAIL(ERROR_INVALID_PARAMETER);
+    status_light.brightness = brightness;
+    return SUCCEED();
+}
+
+BOOL OssStatusLightColorGet(int *red, int *green, int *blue)
+{
+    *red = status_light.red;
+    *green = status_light.green;
+    *blue = status_light.blue;
+    return SUCCEED();
+}
+
+BOOL OssStatusLightColorSet(int red, int green, int blue)
+{
+    status_light.red = red;
+    status_light.green = green;
+    status_light.blue = blue;
+    return SUCCEED();
+}
+
+BOOL OssStatusLightConfigGet(int *speed, int *resolution) { *speed = status_light.speed; *resolution = status_light.resolution; return SUCCEED(); }
+BOOL OssStatusLightConfigSet(int speed, int resolution) { status_light.speed = speed; status_light.resolution = resolution; return SUCCEED(); }
+
+BOOL OssPowerAudioEnabled(BOOL *enabled) { *enabled = audio_enabled; return SUCCEED(); }
+BOOL OssPowerAudioEnable(void) { audio_enabled = 1; return SUCCEED(); }
+BOOL OssPowerAudioDisable(void) { audio_enabled = 0; return SUCCEED(); }
+
+BOOL OssControlReboot(int delay) { action("OssControlReboot %d", delay); return SUCCEED(); }
+BOOL OssControlFactoryReset(int type, int delay) { action("OssControlFactoryReset %d %d", type, delay); return SUCCEED(); }
+
+/* ---- Board driver (Dll): GPIO ------------------------------------------------------------ */
+
+static int find_pin(int id)
+{
+    for (int i = 0; i < COUNT(Pins); i++) {
+        if (Pins[i].id == id) return i;
+    }
+    return -1;
+}
+
+#define PIN(id) int pin = find_pin(id); if (pin < 0) return FAIL(ERROR_INVALID_PARAMETER)
+
+BOOL OssGpioInfo(int id, int *type, WCHAR *device_name, int *device_name_length, WCHAR *gpio_name, int *gpio_name_length)
+{
+    PIN(id);
+    *type = Pins[pin].type;
+    if (!put_text(GPIO_DEVICE, device_name, device_name_length)) return FALSE;
+    return put_text(Pins[pin].name, gpio_name, gpio_name_length);
+}
+
+BOOL OssGpioGet(int id, int *value)
+{
+    PIN(id);
+    pthread_mutex_lock(&lock);
+    *value = Pins[pin].value;
+    pthread_mutex_unlock(&lock);
+    return SUCCEED();
+}
+
+/* Stores the value; a change from low to high is a rising edge, from high to low a falling edge,
+   and wakes the threads waiting for one. */
+BOOL OssGpioSet(int id, int value)
+{
+    PIN(id);
+    pthread_mutex_lock(&lock);
+    int old = Pins[pin].value;
+    Pins[pin].value = value;
+    if ((old == 0) != (value == 0)) {
+        Pins[pin].last_edge = value ? 1 : 2;
+        Pins[pin].edges++;
+        pthread_cond_broadcast(&changed);
+    }
+    pthread_mutex_unlock(&lock);
+    return SUCCEED();
+}
+
+BOOL OssGpioGetTarget(int id, int *target) { return OssGpioGet(id, target); }
+
+BOOL OssGpioPwmConfigGet(int id, int *speed, int *resolution) { PIN(id); *speed = Pins[pin].speed; *resolution = Pins[pin].resolution; return SUCCEED(); }
+BOOL OssGpioPwmConfigSet(int id, int speed, int resolution) { PIN(id); Pins[pin].speed = speed; Pins[pin].resolution = resolution; return SUCCEED(); }
+BOOL OssGpioPwmInfo(int id, int *min, int *max) { PIN(id); *min = Pins[pin].min; *max = Pins[pin].max; return SUCCEED(); }
+BOOL OssGpioResetConfigGet(int id, int *time) { PIN(id); *time = Pins[pin].reset_time; return SUCCEED(); }
+BOOL OssGpioResetConfigSet(int id, int time) { PIN(id); Pins[pin].reset_time = time; return SUCCEED(); }
+BOOL OssGpioGetInputMask(int id, int *mask) { PIN(id); *mask = Pins[pin].mask; return SUCCEED(); }
+
+BOOL OssGpioSetInputMask(int id, int mask)
+{
+    PIN(id);
+    pthread_mutex_lock(&lock);
+    Pins[pin].mask = mask;
+    pthread_cond_broadcast(&changed);
+    pthread_mutex_unlock(&lock);
+    return SUCCEED();
+}
+
+BOOL OssGpioReset(int id) { PIN(id); action("OssGpioReset %d", id); return SUCCEED(); }
+
+/* Only a bidirectional pin changes direction: InOut (3) is an input, OutIn (4) an output. */
+static BOOL direction(int id, int type)
+{
+    PIN(id);
+    if (Pins[pin].type != 3 && Pins[pin].type != 4) return FAIL(ERROR_NOT_SUPPORTED);
+    Pins[pin].type = type;
+    return SUCCEED();
+}
+
+BOOL OssGpioToOutput(int id) { return direction(id, 4); }
+BOOL OssGpioToInput(int id) { return direction(id, 3); }
+
+/* Blocks until a write gives an edge that the input mask asks for (1 rising, 2 falling, 3 both);
+   gives 0 (None) when the mask is or becomes None. */
+BOOL OssGpioWaitInputEvent(int id, int *event)
+{
+    PIN(id);
+    pthread_mutex_lock(&lock);
+    int edges = Pins[pin].edges;
+    *event = 0;
+    while (Pins[pin].mask != 0) {
+        if (Pins[pin].edges != edges && (Pins[pin].mask & Pins[pin].last_edge)) {
+            *event = Pins[pin].last_edge;
+            break;
+        }
+        edges = Pins[pin].edges;
+        pthread_cond_wait(&changed, &lock);
+    }
+    pthread_mutex_unlock(&lock);
+    return SUCCEED();
+}
+
+/* ---- Board driver (Dll): device info, image installer, splash screen --------------------- */
+
+BOOL OssInfoGetRomVersion(int *a, int *b, int *c, int *d) { return version(RomVersion, a, b, c, d); }
+BOOL OssInfoGetOSImageVersion(int *a, int *b, int *c, int *d) { return version(OSImageVersion, a, b, c, d); }
+BOOL OssInfoGetXldrVersion(int *a, int *b, int *c, int *d) { return version(XldrVersion, a, b, c, d); }
+BOOL OssInfoGetEBootVersion(int *a, int *b, int *c, int *d) { return version(EBootVersion, a, b, c, d); }
+BOOL OssInfoGetBspVersion(int *a, int *b, int *c, int *d) { return version(BspVersion, a, b, c, d); }
+BOOL OssInfoGetOSVersion(int *a, int *b, int *c) { return version(OSVersion, a, b, c, NULL); }
+BOOL OssInfoGetPlatformName(WCHAR *name, int *length) { return put_text(PLATFORM_NAME, name, length); }
+
+static BOOL install(const char *what, const WCHAR *path)
+{
+    char file[1024];
+    narrow(path, file, sizeof file);
+    action("%s %s", what, file);
+    return SUCCEED();
+}
+
+BOOL OssUpdateOperatingSystem(const WCHAR *path) { return install("OssUpdateOperatingSystem", path); }
+BOOL OssUpdateBootLoader(const WCHAR *path) { return install("OssUpdateBootLoader", path); }
+BOOL OssUpdateBootSplashScreen(const WCHAR *path) { return install("OssUpdateBootSplashScreen", path); }
+
+/* Writes the boot loader configuration to the file. */
+BOOL OssReadBootLoaderConfig(const WCHAR *path)
+{
+    char file[1024];
+    narrow(path, file, sizeof file);
+    FILE *out = fopen(file, "w");
+    if (out == NULL) return FAIL(ERROR_FILE_NOT_FOUND);
+    fprintf(out, "imagediskpartitionoffset=%d\n", boot_loader_image_disk_partition_offset);
+    fclose(out);
+    return SUCCEED();
+}
+
+/* Reads the boot loader configuration from the file. */
+BOOL OssWriteBootLoaderConfig(const WCHAR *path)
+{
+    char file[1024];
+    int offset;
+    narrow(path, file, sizeof file);
+    FILE *in = fopen(file, "r");
+    if (in == NULL) return FAIL(ERROR_FILE_NOT_FOUND);
+    int found = fscanf(in, " imagediskpartitionoffset = %d", &offset) == 1;
+    fclose(in);
+    if (!found) return FAIL(ERROR_INVALID_DATA);
+    boot_loader_image_disk_partition_offset = offset;
+    return SUCCEED();
+}
+
+BOOL ShellIsSplashScreenVisible(void) { return splash_visible; }
+BOOL ShellShowSplashScreen(void) { splash_visible = 1; return SUCCEED(); }
+BOOL ShellHideSplashScreen(void) { splash_visible = 0; return SUCCEED(); }
+
+/* Text and clearing need the splash screen shown. */
+BOOL ShellWriteSplashScreenText(int location, const WCHAR *text, BOOL bold)
+{
+    char line[256];
+    if (!splash_visible) return FAIL(ERROR_INVALID_HANDLE);
+    narrow(text, line, sizeof line);
+    action("ShellWriteSplashScreenText %d %d %s", location, bold, line);
+    return SUCCEED();
+}
+
+BOOL ShellClearSplashScreen(void)
+{
+    if (!splash_visible) return FAIL(ERROR_INVALID_HANDLE);
+    action("ShellClearSplashScreen");
+    return SUCCEED();
+}
+
+/* ---- Board driver (Dll): touch panel ----------------------------------------------------- */
+
+BOOL OssTouchDriverVersion(int *a, int *b, int *c, int *d) { return version(TouchVersions[0], a, b, c, d); }
+BOOL OssTouchConfigurationVersion(int *a, int *b, int *c, int *d) { return version(TouchVersions[1], a, b, c, d); }
+BOOL OssTouchFirmwareVersion(int *a, int *b, int *c, int *d) { return version(TouchVersions[2], a, b, c, d); }
+BOOL OssTouchBootloaderVersion(int *a, int *b, int *c, int *d) { return version(TouchVersions[3], a, b, c, d); }
+BOOL OssTouchHardwareVersion(int *a, int *b, int *c, int *d) { return version(TouchVersions[4], a, b, c, d); }
+
+BOOL OssTouchFirmwareInfo(WCHAR *name, int *length, int *vendor_id, int *product_id)
+{
+    *vendor_id = TOUCH_VENDOR_ID;
+    *product_id = TOUCH_PRODUCT_ID;
+    return put_text(TOUCH_NAME, name, length);
+}
+
+BOOL OssTouchEnable(void) { touch_enabled = 1; return SUCCEED(); }
+BOOL OssTouchDisable(void) { touch_enabled = 0; return SUCCEED(); }
+BOOL OssTouchCalibrate(void) { action("OssTouchCalibrate"); return SUCCEED(); }
+
+BOOL OssTouchFirmwareUpdate(const WCHAR *path)
+{
+    char file[1024];
+    narrow(path, file, sizeof file);
+    FILE *in = fopen(file, "rb");
+    if (in == NULL) return FAIL(ERROR_FILE_NOT_FOUND);
+    fclose(in);
+    action("OssTouchFirmwareUpdate %s", file);
+    return SUCCEED();
+}
+
+static BOOL hard_keys(int id, int enabled)
+{
+    if (id < 0 || id > HARD_KEYS) return FAIL(ERROR_INVALID_PARAMETER);
+    for (int key = 1; key <= HARD_KEYS; key++) {
+        if (id == 0 || id == key) hard_keys_enabled[key] = enabled;
+    }
+    return SUCCEED();
+}
+
+BOOL OssTouchHardkeyEnableAll(void) { return hard_keys(0, 1); }
+BOOL OssTouchHardkeyDisableAll(void) { return hard_keys(0, 0); }
+BOOL OssTouchHardkeyEnable(int id) { return id == 0 ? FAIL(ERROR_INVALID_PARAMETER) : hard_keys(id, 1); }
+BOOL OssTouchHardkeyDisable(int id) { return id == 0 ? FAIL(ERROR_INVALID_PARAMETER) : hard_keys(id, 0); }
+
+/* ---- Board driver (Dll): USB function keyboard -------------------------------------------- */
+
+BOOL OssUsbFnKeyboardIsConnected(BOOL *connected) { *connected = keyboard_connected; return SUCCEED(); }
+
+BOOL OssUsbFnGetAvailableInputLocales(int *locales, int *count)
+{
+    if (*count < COUNT(KeyboardLocales)) {
+        *count = COUNT(KeyboardLocales);
+        return FAIL(ERROR_INSUFFICIENT_BUFFER);
+    }
+    memcpy(locales, KeyboardLocales, sizeof KeyboardLocales);
+    *count = COUNT(KeyboardLocales);
+    return SUCCEED();
+}
+
+/* Types the NUL-terminated string on the host; control characters are shown as \xNN. */
+static BOOL type_string(const char *what, const unsigned char *text, int length, int locale)
+{
+    char shown[1024] = "";
+    int known = 0;
+    for (int i = 0; i < COUNT(KeyboardLocales); i++) known |= KeyboardLocales[i] == locale;
+    if (!known) return FAIL(ERROR_INVALID_PARAMETER);
+    if (!keyboard_connected) return FAIL(ERROR_NOT_SUPPORTED);
+    for (int i = 0; i < length && text[i] && strlen(shown) + 5 < sizeof shown; i++) {
+        size_t end = strlen(shown);
+        snprintf(shown + end, sizeof shown - end, text[i] < 0x20 ? "\\x%02x" : "%c", text[i]);
+    }
+    action("%s %d %s", what, locale, shown);
+    return SUCCEED();
+}
+
+BOOL OssUsbFnSendAlphanumericString(const unsigned char *text, int length, int locale) { return type_string("OssUsbFnSendAlphanumericString", text, length, locale); }
+BOOL OssUsbFnSendNumericString(const unsigned char *text, int length, int locale) { return type_string("OssUsbFnSendNumericString", text, length, locale); }
+
+/* ---- Board driver (Dll): crypto engine ----------------------------------------------------- */
+
+static HANDLE open_session;
+
+/* The keyed checksum that stands for a signature: FNV-1a over the file, keyed with the secret. */
+static int checksum(const char *file, uint64_t secret, uint64_t *sum)
+{
+    FILE *in = fopen(file, "rb");
+    if (in == NULL) return 0;
+    uint64_t h = 0xcbf29ce484222325ull ^ secret;
+    for (int c; (c = fgetc(in)) != EOF; ) {
+        h = (h ^ (unsigned char)c) * 0x100000001b3ull;
+    }
+    fclose(in);
+    *sum = h ^ secret;
+    return 1;
+}
+
+static HANDLE new_key(int type, uint64_t secret)
+{
+    pthread_mutex_lock(&lock);
+    HANDLE handle = new_object(KEY);
+    object *key = get(handle, KEY);
+    key->key_type = type;
+    key->secret = secret;
+    pthread_mutex_unlock(&lock);
+    return handle;
+}
+
+/* The open session, or NULL (errno set). */
+static object *session_of(HANDLE handle)
+{
+    pthread_mutex_lock(&lock);
+    object *session = get(handle, SESSION);
+    pthread_mutex_unlock(&lock);
+    if (session == NULL) errno = ERROR_INVALID_HANDLE;
+    return session;
+}
+
+static object *key_of(HANDLE handle)
+{
+    pthread_mutex_lock(&lock);
+    object *key = get(handle, KEY);
+    pthread_mutex_unlock(&lock);
+    if (key == NULL) errno = ERROR_INVALID_HANDLE;
+    return key;
+}
+
+/* One session at a time: a second open fails until the first is closed. */
+HANDLE OssCryptOpenSession(void)
+{
+    pthread_mutex_lock(&lock);
+    HANDLE handle = get(open_session, SESSION) == NULL ? (open_session = new_object(SESSION)) : INVALID_HANDLE_VALUE;
+    pthread_mutex_unlock(&lock);
+    errno = handle == INVALID_HANDLE_VALUE ? ERROR_BUSY : 0;
+    return handle;
+}
+
+BOOL OssCryptCloseSession(HANDLE session) { return session_of(session) ? CloseHandle(session) : FALSE; }
+
+BOOL OssCryptAnalyzeSecurityStatus(int *status) { *status = SecurityStatus; return SUCCEED(); }
+
+/* Reads a key container: 1 when it is one, with its type and secret. */
+static int read_container(const WCHAR *path, int *type, uint64_t *secret)
+{
+    char file[1024];
+    unsigned long long value;
+    narrow(path, file, sizeof file);
+    FILE *in = fopen(file, "r");
+    if (in == NULL) return 0;
+    int found = fscanf(in, "SPECTRA-KEY %d %llx", type, &value) == 2;
+    fclose(in);
+    *secret = value;
+    return found;
+}
+
+BOOL OssCryptVerifyKeyContainer(const WCHAR *path, int type, int *format_status)
+{
+    char file[1024];
+    int found_type;
+    uint64_t secret;
+    narrow(path, file, sizeof file);
+    FILE *in = fopen(file, "r");
+    if (in == NULL) return FAIL(ERROR_FILE_NOT_FOUND);
+    fclose(in);
+    *format_status = read_container(path, &found_type, &secret) && found_type == type ? 0 : 1;
+    return SUCCEED();
+}
+
+BOOL OssCryptAssignDefaultPublicKey(HANDLE session)
+{
+    object *s = session_of(session);
+    if (s == NULL) return FALSE;
+    s->has_public_key = 1;
+    s->secret = DefaultPublicKey;
+    return SUCCEED();
+}
+
+BOOL OssCryptAssignPublicKey(HANDLE session, HANDLE key)
+{
+    object *s = session_of(session), *k = key_of(key);
+    if (s == NULL || k == NULL) return FALSE;
+    if (k->key_type != 0) return FAIL(ERROR_INVALID_PARAMETER);
+    s->has_public_key = 1;
+    s->secret = k->secret;
+    return SUCCEED();
+}
+
+BOOL OssCryptCreateKeyPair(HANDLE session, HANDLE *public_key, HANDLE *private_key)
+{
+    if (session_of(session) == NULL) return FALSE;
+    uint64_t secret = ((uint64_t)rand() << 42) ^ ((uint64_t)rand() << 21) ^ (uint64_t)rand() ^ (uint64_t)time(NULL);
+    *public_key = new_key(0, secret);
+    *private_key = new_key(1, secret);
+    return SUCCEED();
+}
+
+HANDLE OssCryptImportKey(HANDLE session, const WCHAR *path)
+{
+    int type;
+    uint64_t secret;
+    if (session_of(session) == NULL) return NULL;
+    if (!read_container(path, &type, &secret)) {
+        errno = ERROR_INVALID_DATA;
+        return NULL;
+    }
+    errno = 0;
+    return new_key(type, secret);
+}
+
+BOOL OssCryptExportKey(HANDLE session, HANDLE key, const WCHAR *path)
+{
+    char file[1024];
+    object *k = key_of(key);
+    if (session_of(session) == NULL || k == NULL) return FALSE;
+    narrow(path, file, sizeof file);
+    FILE *out = fopen(file, "w");
+    if (out == NULL) return FAIL(ERROR_FILE_NOT_FOUND);
+    fprintf(out, "SPECTRA-KEY %d %016llx\n", k->key_type, (unsigned long long)k->secret);
+    fclose(out);
+    return SUCCEED();
+}
+
+/* Signs a file with a private key into the signature file. */
+BOOL OssCryptWriteSignature(HANDLE session, HANDLE key, const WCHAR *data_path, const WCHAR *signature_path)
+{
+    char data[1024], signature[1024];
+    uint64_t sum;
+    object *k = key_of(key);
+    if (session_of(session) == NULL || k == NULL) return FALSE;
+    if (k->key_type != 1) return FAIL(ERROR_INVALID_PARAMETER);
+    narrow(data_path, data, sizeof data);
+    narrow(signature_path, signature, sizeof signature);
+    if (!checksum(data, k->secret, &sum)) return FAIL(ERROR_FILE_NOT_FOUND);
+    FILE *out = fopen(signature, "w");
+    if (out == NULL) return FAIL(ERROR_FILE_NOT_FOUND);
+    fprintf(out, "SPECTRA-SIG %016llx\n", (unsigned long long)sum);
+    fclose(out);
+    return SUCCEED();
+}
+
+/* Checks a file against its signature "<file>.sig" with the session's public key:
+   0 Success, 1 FailedInvalid, 2 FailedMissing. */
+BOOL OssCryptVerifySignature(HANDLE session, const WCHAR *path, int *result)
+{
+    char data[1024], signature[1100];
+    unsigned long long expected;
+    uint64_t sum;
+    object *s = session_of(session);
+    if (s == NULL) return FALSE;
+    if (!s->has_public_key) return FAIL(ERROR_INVALID_PARAMETER);
+    narrow(path, data, sizeof data);
+    snprintf(signature, sizeof signature, "%s.sig", data);
+    FILE *in = fopen(signature, "r");
+    if (in == NULL) {
+        *result = 2;
+        return SUCCEED();
+    }
+    int found = fscanf(in, "SPECTRA-SIG %llx", &expected) == 1;
+    fclose(in);
+    if (!checksum(data, s->secret, &sum)) return FAIL(ERROR_FILE_NOT_FOUND);
+    *result = found && sum == expected ? 0 : 1;
+    return SUCCEED();
 }
