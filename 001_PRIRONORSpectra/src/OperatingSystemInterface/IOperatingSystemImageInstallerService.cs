@@ -47,8 +47,8 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface {
         void Reboot(int rebootDelay);
 
         /// <summary>
-        /// The enum has only None (0) and Registry (1); this overload takes no delay, and the next
-        /// one takes rebootDelay.
+        /// The enum has None (0), Registry (1) and RestoreWithOptionalComponents (2); this overload
+        /// takes no delay, and the next one takes rebootDelay.
         /// </summary>
         void FactoryReset(FactoryReset type);
 
