@@ -1064,24 +1064,17 @@ static HANDLE new_key(int type, uint64_t secret)
     return handle;
 }
 
-/* The open session, or NULL (errno set). */
-static object *session_of(HANDLE handle)
+/* The open session or key of a handle, or NULL (errno set). */
+static object *open_of(HANDLE handle, enum kind kind)
 {
     pthread_mutex_lock(&lock);
-    object *session = get(handle, SESSION);
+    object *o = get(handle, kind);
     pthread_mutex_unlock(&lock);
-    if (session == NULL) errno = ERROR_INVALID_HANDLE;
-    return session;
+    if (o == NULL) errno = ERROR_INVALID_HANDLE;
+    return o;
 }
-
-static object *key_of(HANDLE handle)
-{
-    pthread_mutex_lock(&lock);
-    object *key = get(handle, KEY);
-    pthread_mutex_unlock(&lock);
-    if (key == NULL) errno = ERROR_INVALID_HANDLE;
-    return key;
-}
+#define session_of(handle) open_of(handle, SESSION)
+#define key_of(handle) open_of(handle, KEY)
 
 /* One session at a time: a second open fails until the first is closed. */
 HANDLE OssCryptOpenSession(void)

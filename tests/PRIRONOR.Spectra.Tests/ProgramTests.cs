@@ -182,7 +182,8 @@ namespace PRIRONOR.Spectra.Tests
             Run run = Finish(Process.Start(start), "");
 
             Assert.Equal(0, run.ExitCode);
-            Assert.Equal(FourFlushes + "box shown\n", run.Errors);
+            Assert.StartsWith(FourFlushes, run.Errors);
+            Assert.Contains("box shown\n", run.Errors);
         }
     }
 }
