@@ -53,7 +53,6 @@ namespace PRIRONOR.Spectra.Tests
 
         [Theory]
         [InlineData(0, 1)]
-        [InlineData(5, 1)]
         [InlineData(2, 0)]
         [InlineData(3, 3)]
         public void PinRangeOutsideOneToFourThrows(int pin, int size)

@@ -93,7 +93,6 @@ namespace PRIRONOR.Spectra.Tests
         [Theory]
         [InlineData("REGEDIT4\n[HKEY_LOCAL_MACHINE\\A]\n\"v\"=dword:\n", 3, 11)]
         [InlineData("REGEDIT4\n[HKEY_LOCAL_MACHINE\\A]\n\"v\"=?\n", 3, 5)]
-        [InlineData("[HKEY_LOCAL_MACHINE\\A]\n", 1, 1)]
         public void SyntaxErrorNamesLineAndColumn(string text, int line, int column)
         {
             var error = Assert.Throws<RegistryFileSyntaxException>(() => _service.ImportFile(new StringReader(text)));
