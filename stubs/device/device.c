@@ -345,16 +345,22 @@ BOOL ReleaseMutex(HANDLE handle)
     return owned ? TRUE : FAIL(o == NULL ? ERROR_INVALID_HANDLE : 288 /* ERROR_NOT_OWNER */);
 }
 
-BOOL CloseHandle(HANDLE handle)
+/* Closes an open object of the kind (0: any kind) and wakes its waiters; 0 when there is none. */
+static int close_object(HANDLE handle, enum kind kind)
 {
     pthread_mutex_lock(&lock);
-    object *o = get(handle, 0);
+    object *o = get(handle, kind);
     if (o != NULL) {
         o->closed = 1;
         pthread_cond_broadcast(&changed);
     }
     pthread_mutex_unlock(&lock);
-    return o != NULL ? TRUE : FAIL(ERROR_INVALID_HANDLE);
+    return o != NULL;
+}
+
+BOOL CloseHandle(HANDLE handle)
+{
+    return close_object(handle, 0) ? TRUE : FAIL(ERROR_INVALID_HANDLE);
 }
 
 /* ---- Point-to-point message queues -------------------------------------------------------- */
@@ -474,11 +480,7 @@ HANDLE RequestDeviceNotifications(const GUID *cls, HANDLE queue, BOOL all_device
 
 BOOL StopDeviceNotifications(HANDLE handle)
 {
-    pthread_mutex_lock(&lock);
-    object *o = get(handle, NOTIFICATION);
-    if (o != NULL) o->closed = 1;
-    pthread_mutex_unlock(&lock);
-    return o != NULL ? TRUE : FAIL(ERROR_INVALID_HANDLE);
+    return close_object(handle, NOTIFICATION) ? TRUE : FAIL(ERROR_INVALID_HANDLE);
 }
 
 /* ---- NDISUIO (network adapters) ----------------------------------------------------------- */
@@ -610,11 +612,7 @@ int FT_OpenEx(const char *serial, uint32_t flags, HANDLE *handle)
 
 int FT_Close(HANDLE handle)
 {
-    pthread_mutex_lock(&lock);
-    object *o = get(handle, FTDI_HANDLE);
-    if (o != NULL) o->closed = 1;
-    pthread_mutex_unlock(&lock);
-    return o != NULL ? FT_OK : FT_INVALID_HANDLE;
+    return close_object(handle, FTDI_HANDLE) ? FT_OK : FT_INVALID_HANDLE;
 }
 
 int FT_SetBitMode(HANDLE handle, unsigned char mask, unsigned char mode)
@@ -1086,7 +1084,7 @@ HANDLE OssCryptOpenSession(void)
     return handle;
 }
 
-BOOL OssCryptCloseSession(HANDLE session) { return session_of(session) ? CloseHandle(session) : FALSE; }
+BOOL OssCryptCloseSession(HANDLE session) { return close_object(session, SESSION) ? TRUE : FAIL(ERROR_INVALID_HANDLE); }
 
 BOOL OssCryptAnalyzeSecurityStatus(int *status) { *status = SecurityStatus; return SUCCEED(); }
 
