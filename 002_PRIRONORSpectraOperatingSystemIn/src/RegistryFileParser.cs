@@ -375,13 +375,11 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
                 case ProductionIndex.StringList: // StringList ::= StringList ',' Stringliteral
                     List<string> stringList = r.GetData<List<string>>(0);
                     string stringListStringliteral = r.GetUnquotedString(2);
-                    stringListStringliteral = ReplaceDoubleBackslash(stringListStringliteral);
                     result = stringList.CreateOrAdd(stringListStringliteral);
                     break;
 
                 case ProductionIndex.StringList2: // StringList ::= Stringliteral
                     string stringListStringliteral1 = r.GetUnquotedString(0);
-                    stringListStringliteral1 = ReplaceDoubleBackslash(stringListStringliteral1);
                     // Passing null makes CreateOrAdd start a new list holding this single string.
                     result = ListExtensions.CreateOrAdd<string>(null, stringListStringliteral1);
 

@@ -35,7 +35,7 @@ namespace PRIRONOR.Spectra.Tests
                 "\"Path\"=\"C:\\\\dir \\\"q\\\"\"\n" +
                 "\"Count\"=dword:0000001a\n" +
                 "\"Minus\"=dword:ffffffff\n" +
-                "\"List\"=hex(7):\"a\",\\\n    \"b\\\\c\"\n" +
+                "\"List\"=hex(7):\"a\",\\\n    \"\\\\\\\\b\\\\c\"\n" +
                 "\"Blob\"=hex:01,ff,\\\n  10\n" +
                 "\"Gone\"=-\n\n" +
                 "[-HKEY_LOCAL_MACHINE\\" + key + "\\Old]\n" +
@@ -48,7 +48,7 @@ namespace PRIRONOR.Spectra.Tests
                 Assert.Equal("C:\\dir \"q\"", written.GetValue("Path"));
                 Assert.Equal(26, written.GetValue("Count"));
                 Assert.Equal(-1, written.GetValue("Minus"));
-                Assert.Equal(new[] { "a", "b\\c" }, (string[])written.GetValue("List"));
+                Assert.Equal(new[] { "a", "\\\\b\\c" }, (string[])written.GetValue("List"));
                 Assert.Equal(new byte[] { 1, 255, 16 }, (byte[])written.GetValue("Blob"));
                 Assert.Null(written.GetValue("Gone"));
                 Assert.Null(written.OpenSubKey("Old"));
