@@ -77,7 +77,6 @@ static const int TouchVersions[5][4] = { { 1, 0, 4, 0 }, { 2, 3, 0, 0 }, { 5, 1,
 #define TOUCH_VENDOR_ID 0x0EEF
 #define TOUCH_PRODUCT_ID 0x7224
 #define HARD_KEYS 4
-static int touch_enabled = 1, hard_keys_enabled[HARD_KEYS + 1] = { 0, 1, 1, 1, 1 };
 
 /* USB function keyboard: connected, and its input locales (keyboard layouts). */
 static int keyboard_connected = 1;
@@ -970,8 +969,8 @@ BOOL OssTouchFirmwareInfo(WCHAR *name, int *length, int *vendor_id, int *product
     return put_text(TOUCH_NAME, name, length);
 }
 
-BOOL OssTouchEnable(void) { touch_enabled = 1; return SUCCEED(); }
-BOOL OssTouchDisable(void) { touch_enabled = 0; return SUCCEED(); }
+BOOL OssTouchEnable(void) { action("OssTouchEnable"); return SUCCEED(); }
+BOOL OssTouchDisable(void) { action("OssTouchDisable"); return SUCCEED(); }
 BOOL OssTouchCalibrate(void) { action("OssTouchCalibrate"); return SUCCEED(); }
 
 BOOL OssTouchFirmwareUpdate(const WCHAR *path)
@@ -985,19 +984,17 @@ BOOL OssTouchFirmwareUpdate(const WCHAR *path)
     return SUCCEED();
 }
 
-static BOOL hard_keys(int id, int enabled)
+static BOOL hard_keys(const char *name, int id)
 {
     if (id < 0 || id > HARD_KEYS) return FAIL(ERROR_INVALID_PARAMETER);
-    for (int key = 1; key <= HARD_KEYS; key++) {
-        if (id == 0 || id == key) hard_keys_enabled[key] = enabled;
-    }
+    if (id == 0) action("%s", name); else action("%s %d", name, id);
     return SUCCEED();
 }
 
-BOOL OssTouchHardkeyEnableAll(void) { return hard_keys(0, 1); }
-BOOL OssTouchHardkeyDisableAll(void) { return hard_keys(0, 0); }
-BOOL OssTouchHardkeyEnable(int id) { return id == 0 ? FAIL(ERROR_INVALID_PARAMETER) : hard_keys(id, 1); }
-BOOL OssTouchHardkeyDisable(int id) { return id == 0 ? FAIL(ERROR_INVALID_PARAMETER) : hard_keys(id, 0); }
+BOOL OssTouchHardkeyEnableAll(void) { return hard_keys("OssTouchHardkeyEnableAll", 0); }
+BOOL OssTouchHardkeyDisableAll(void) { return hard_keys("OssTouchHardkeyDisableAll", 0); }
+BOOL OssTouchHardkeyEnable(int id) { return id == 0 ? FAIL(ERROR_INVALID_PARAMETER) : hard_keys("OssTouchHardkeyEnable", id); }
+BOOL OssTouchHardkeyDisable(int id) { return id == 0 ? FAIL(ERROR_INVALID_PARAMETER) : hard_keys("OssTouchHardkeyDisable", id); }
 
 /* ---- Board driver (Dll): USB function keyboard -------------------------------------------- */
 
@@ -1047,7 +1044,7 @@ static int checksum(const char *file, uint64_t secret, uint64_t *sum)
         h = (h ^ (unsigned char)c) * 0x100000001b3ull;
     }
     fclose(in);
-    *sum = h ^ secret;
+    *sum = h;
     return 1;
 }
 
@@ -1137,7 +1134,11 @@ BOOL OssCryptAssignPublicKey(HANDLE session, HANDLE key)
 BOOL OssCryptCreateKeyPair(HANDLE session, HANDLE *public_key, HANDLE *private_key)
 {
     if (session_of(session) == NULL) return FALSE;
-    uint64_t secret = ((uint64_t)rand() << 42) ^ ((uint64_t)rand() << 21) ^ (uint64_t)rand() ^ (uint64_t)time(NULL);
+    uint64_t secret;
+    FILE *random = fopen("/dev/urandom", "rb");
+    int filled = random != NULL && fread(&secret, sizeof secret, 1, random) == 1;
+    if (random != NULL) fclose(random);
+    if (!filled) return FAIL(ERROR_FILE_NOT_FOUND);
     *public_key = new_key(0, secret);
     *private_key = new_key(1, secret);
     return SUCCEED();

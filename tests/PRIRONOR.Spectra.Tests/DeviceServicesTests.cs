@@ -170,7 +170,8 @@ namespace PRIRONOR.Spectra.Tests
             Assert.Equal("SPECTRA-TOUCH", touch.Name);
             Assert.Equal(new[] { 0x0EEF, 0x7224 }, new[] { touch.VendorId, touch.ProductId });
             Assert.Equal(new Version(5, 1, 0, 22), touch.FirmwareVersion);
-            Assert.True(touch.Disable() && touch.Enable() && touch.DisableHardKey(2) && touch.EnableHardKeys());
+            Assert.Equal("device: OssTouchDisable\ndevice: OssTouchEnable\ndevice: OssTouchHardkeyDisable 2\ndevice: OssTouchHardkeyEnableAll\n",
+                DeviceOutput.Capture(() => Assert.True(touch.Disable() && touch.Enable() && touch.DisableHardKey(2) && touch.EnableHardKeys())));
             Assert.False(touch.EnableHardKey(9));
             Assert.False(touch.UpdateFirmware(firmware + ".missing"));
             Assert.Equal("device: OssTouchCalibrate\ndevice: OssTouchFirmwareUpdate " + firmware + "\n",
@@ -223,6 +224,9 @@ namespace PRIRONOR.Spectra.Tests
                 Assert.Equal(VerifySignatureResult.FailedMissing, session.VerifySignature(data));
 
                 Assert.True(session.AssignDefaultPublicKey());
+                Assert.True(session.WriteSignature(pair.PrivateKey, data, data + ".sig"));
+                Assert.Equal(VerifySignatureResult.FailedInvalid, session.VerifySignature(data));
+                File.WriteAllText(data, "");
                 Assert.True(session.WriteSignature(pair.PrivateKey, data, data + ".sig"));
                 Assert.Equal(VerifySignatureResult.FailedInvalid, session.VerifySignature(data));
             }

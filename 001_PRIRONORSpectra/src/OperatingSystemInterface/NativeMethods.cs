@@ -130,7 +130,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
                 {                    
                     if (LockFtdi())
                     {
-                        status = NativeMethods.FT_OpenEx(System.Text.Encoding.ASCII.GetBytes(_serialNumber), (uint)NativeMethods.FT_OPEN_BY.SERIAL_NUMBER, out _hFtdi);
+                        status = NativeMethods.FT_OpenEx(System.Text.Encoding.ASCII.GetBytes(_serialNumber + "\0"), (uint)NativeMethods.FT_OPEN_BY.SERIAL_NUMBER, out _hFtdi);
                         ReleaseFtdi();
                     }
                     if (status == NativeMethods.FT_STATUS.FT_OK)
