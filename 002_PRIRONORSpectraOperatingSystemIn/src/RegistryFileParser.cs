@@ -121,11 +121,13 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
         /// </summary>
         public void Setup()
         {
-            Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("PRIRONOR.Spectra.OperatingSystemInterface.Registry.RegistryFile.egt");
-
-            // The resource name has to match the assembly's default namespace plus folder path of
-            // the embedded grammar tables.
-            _parser.LoadTables(new BinaryReader(stream));
+            using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("PRIRONOR.Spectra.OperatingSystemInterface.Registry.RegistryFile.egt"))
+            using (BinaryReader reader = new BinaryReader(stream))
+            {
+                // The resource name has to match the assembly's default namespace plus folder path of
+                // the embedded grammar tables.
+                _parser.LoadTables(reader);
+            }
         }
 
         #endregion

@@ -106,7 +106,8 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
                     foreach (string name in valueNames)
                     {
                         RegistryValueKind registryValueKind = key.GetValueKind(name);
-                        object value = key.GetValue(name);
+                        // Read as stored, so an expandable string keeps its placeholders.
+                        object value = key.GetValue(name, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
 
                         targetFormatter.WriteValue(name, value, registryValueKind);
                     }

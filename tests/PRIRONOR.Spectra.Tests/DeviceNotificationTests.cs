@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using PRIRONOR.Spectra.OperatingSystemInterface;
@@ -7,6 +9,7 @@ using Xunit;
 
 namespace PRIRONOR.Spectra.Tests
 {
+    [Collection("Log targets")]
     public class DeviceNotificationTests
     {
         private static List<string> Listen(IDeviceNotificationService service, int expected)
@@ -51,6 +54,36 @@ namespace PRIRONOR.Spectra.Tests
 
             // The worker threads ended, so a second start registers afresh.
             Assert.Equal(6, Listen(service, 6).Count);
+        }
+
+        [Fact]
+        public void StopAllEndsAClassStartedTwiceAndASecondDisposeLeavesTheOtherMonitorWorking()
+        {
+            var writer = new StringWriter();
+            var listener = new TextWriterTraceListener(writer);
+            Trace.Listeners.Add(listener);
+            try
+            {
+                using (var first = new DeviceMonitor())
+                using (var second = new DeviceMonitor())
+                {
+                    first.Start(DeviceClass.Keyboard, false);
+                    second.Start(DeviceClass.Keyboard, false);
+                    first.StopAll();
+                    Trace.Flush();
+                    Assert.Contains("DeviceMonitorImplementation INFO - MonitorWorker: terminated", writer.ToString());
+
+                    first.Dispose();
+                    first.Dispose();
+                    second.Start(DeviceClass.Keyboard, false);
+                    Assert.True(second.IsActive);
+                    second.Stop(DeviceClass.Keyboard);
+                }
+            }
+            finally
+            {
+                Trace.Listeners.Remove(listener);
+            }
         }
 
         [Fact]

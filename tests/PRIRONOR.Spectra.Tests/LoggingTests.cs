@@ -6,6 +6,7 @@ using Xunit;
 
 namespace PRIRONOR.Spectra.Tests
 {
+    [Collection("Log targets")]
     public class LoggingTests
     {
         private class RecordingTarget : ILogTarget

@@ -174,7 +174,14 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
       // InvalidOperationException.
       if (deviceNotificationHandle == IntPtr.Zero)
       {
-        ExceptionTranslator.ThrowFromLastWin32Error();
+        int lastError = Marshal.GetLastWin32Error();
+        // A failed first class leaves nothing registered, so the queue and worker created for it
+        // are shut down again.
+        if (IsActive == false)
+        {
+          Shutdown();
+        }
+        ExceptionTranslator.ThrowFrom(lastError);
       }
       _registeredNotifications.Add(deviceClass, new NotificationHandle(deviceNotificationHandle, isDebounced));
     }
@@ -223,8 +230,15 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
 
     public void StopAll()
     {
-      // ToList copies the entries because Stop removes from the dictionary during the loop.
-      _registeredNotifications.ToList().ForEach(pair => Stop(pair.Key));
+      // ToList copies the entries because Stop removes from the dictionary during the loop. Stop is
+      // repeated until a class started more than once is removed, so its native stop is called too.
+      _registeredNotifications.ToList().ForEach(pair =>
+      {
+        while (_registeredNotifications.ContainsKey(pair.Key))
+        {
+          Stop(pair.Key);
+        }
+      });
       _registeredNotifications.Clear();
     }
 
@@ -386,12 +400,13 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
     /// </summary>
     /// <param name="disposing">True: Clean up managed resources</param>
     /// <remarks>
-    /// Default implementation simply calls <code>Shutdown()</code>.
+    /// Default implementation stops all registered device classes, then calls <code>Shutdown()</code>.
     /// </remarks>
     private void Dispose(bool disposing)
     {
       if (disposing)
       {
+        StopAll();
         Shutdown();
       }
     }

@@ -120,6 +120,12 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
             // If LockFtdi fails on every trial, this initial error keeps the loop from treating
             // the attempt as a success.
             NativeMethods.FT_STATUS status = NativeMethods.FT_STATUS.FT_DEVICE_NOT_FOUND; // always error first           
+            // The check, the open and the count are held under the (recursive) mutex, like Close,
+            // so two threads neither open the device twice nor lose a count.
+            if (!LockFtdi())
+            {
+                return false;
+            }
             if (_hFtdi == IntPtr.Zero)
             {                              
                 // native function sometimes return 4 or 17, e.g. after leaving power supply
@@ -156,7 +162,9 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
             {
                 ++_ftdiCounter;
             }
-            return _hFtdi != IntPtr.Zero;
+            bool opened = _hFtdi != IntPtr.Zero;
+            ReleaseFtdi();
+            return opened;
         }
 
         void Close()
@@ -466,27 +474,32 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
 
         private NativeMethods.FT_STATUS ModifyBits(int setMask, int clrMask)
         {
-            byte value = _cbus[_serialNumber];
-            NativeMethods.FT_STATUS status = NativeMethods.FT_STATUS.FT_DEVICE_NOT_OPENED;
-            bool success = Open();
-
-            // The clear mask is applied before the set mask, so a bit present in both masks ends
-            // up set.
-            value = (byte)(value & ~clrMask);
-            value = (byte)(value | setMask);
-
-            // The cache is updated before the write, so a control that the write wakes reads the
-            // new byte, and even when the device could not be opened, so the next successful
-            // write carries this change.
-            _cbus[_serialNumber] = value;
-
-            if (success)
+            // The cached byte is read, changed, stored and written under one lock, so a change made
+            // by another instance of the same device in between is not lost.
+            lock (_cbus)
             {
-                status = NativeMethods.FT_SetBitMode(_hFtdi, value, /* FT_BITMODE_CBUS_BITBANG */ 0x20);
-                Close();
-            }
+                byte value = _cbus[_serialNumber];
+                NativeMethods.FT_STATUS status = NativeMethods.FT_STATUS.FT_DEVICE_NOT_OPENED;
+                bool success = Open();
 
-            return status;
+                // The clear mask is applied before the set mask, so a bit present in both masks ends
+                // up set.
+                value = (byte)(value & ~clrMask);
+                value = (byte)(value | setMask);
+
+                // The cache is updated before the write, so a control that the write wakes reads the
+                // new byte, and even when the device could not be opened, so the next successful
+                // write carries this change.
+                _cbus[_serialNumber] = value;
+
+                if (success)
+                {
+                    status = NativeMethods.FT_SetBitMode(_hFtdi, value, /* FT_BITMODE_CBUS_BITBANG */ 0x20);
+                    Close();
+                }
+
+                return status;
+            }
         }        
 
         public bool Connected

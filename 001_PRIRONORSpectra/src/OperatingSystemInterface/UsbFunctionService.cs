@@ -50,9 +50,8 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
                     ExceptionTranslator.ThrowFromLastWin32Error();
                 }
                 
-                // The collection wraps the array. On the first-pass success path it holds the
-                // one-element buffer as it stands.
-                Collection<int> result = new Collection<int>(availableLayouts);
+                // The collection holds only the number of layouts the call reported.
+                Collection<int> result = new Collection<int>(availableLayouts.Take(numberOfAvailableLayouts).ToList());
 
                 return result;
             }

@@ -60,6 +60,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
     private static int _instanceCount;
     private static DeviceMonitorImplementation _deviceMonitorImplementation;
     private static AdapterStatusMonitorImplementation _adapterMonitorImplementation;
+    private bool _disposed;
 
     #endregion Fields
 
@@ -281,6 +282,12 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
       {
         lock (LockObject)
         {
+          // A second Dispose of the same instance must not lower the count again.
+          if (_disposed)
+          {
+            return;
+          }
+          _disposed = true;
           --_instanceCount;
 
           // The implementations are released only when the last instance is disposed. A later
@@ -590,7 +597,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
             var queryOid = new NDISUIO_QUERY_OID(NativeConstants.OID_GEN_MEDIA_CONNECT_STATUS, deviceName);
             int bufferSize = Marshal.SizeOf(queryOid);
 
-            result = NativeMethods.DeviceIoControl(ndisHandle,
+            bool mediaResult = NativeMethods.DeviceIoControl(ndisHandle,
                 NativeConstants.IOCTL_NDISUIO_QUERY_OID_VALUE,
                 queryOid, // in
                 bufferSize, // nInBufferSize
@@ -601,7 +608,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
 
             lastWin32Error = Marshal.GetLastWin32Error();
 
-            if (result)
+            if (mediaResult)
             {
               if (queryOid.Data == 0)
               {
