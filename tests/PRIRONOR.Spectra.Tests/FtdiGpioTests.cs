@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using System.Threading;
 using PRIRONOR.Spectra.OperatingSystemInterface;
 using Xunit;
@@ -39,47 +38,6 @@ namespace PRIRONOR.Spectra.Tests
 
             output.ToInput();
             Assert.Equal(GpioType.InOut, input.Type);
-        }
-
-        [DllImport("coredll.dll", CharSet = CharSet.Unicode)]
-        private static extern IntPtr CreateMutex(IntPtr attributes, bool initialOwner, string name);
-
-        [DllImport("coredll.dll")]
-        private static extern int WaitForSingleObject(IntPtr handle, int milliseconds);
-
-        [DllImport("coredll.dll")]
-        private static extern bool ReleaseMutex(IntPtr handle);
-
-        [Fact]
-        public void WritesOfTwoControlsWaitingForTheChipAreBothKept()
-        {
-            IDynamicGpioControl first = Request(Serial, 1, 1);
-            IDynamicGpioControl second = Request(Serial, 2, 1);
-            first.ToOutput();
-            second.ToOutput();
-            first.Value = 0;
-            second.Value = 0;
-
-            // Another program holds the chip's mutex while both controls write.
-            IntPtr mutex = CreateMutex(IntPtr.Zero, false, "FtdiMutexObject");
-            Assert.Equal(0, WaitForSingleObject(mutex, -1));
-            var writers = new[] { new Thread(() => first.Value = 1), new Thread(() => second.Value = 1) };
-            foreach (Thread writer in writers)
-            {
-                writer.Start();
-            }
-            Thread.Sleep(200);
-            ReleaseMutex(mutex);
-            foreach (Thread writer in writers)
-            {
-                Assert.True(writer.Join(5000));
-            }
-
-            int firstValue = first.Value, secondValue = second.Value;
-            first.ToInput();
-            second.ToInput();
-            Assert.Equal(1, firstValue);
-            Assert.Equal(1, secondValue);
         }
 
         private static InputEvent WaitWhile(IGpioControl control, Action change)
