@@ -216,24 +216,29 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
-            if (!_disposed)
+            // Under the lock of WaitableHandle, so a wait handle that another thread is creating
+            // at this moment is either closed here or never created on the closed queue.
+            lock (this)
             {
-                // The wait handle is a managed object, so it is closed only on an explicit dispose
-                // and not from the finalizer.
-                if (disposing)
+                if (!_disposed)
                 {
-                    if (_waitableHandle != null)
+                    // The wait handle is a managed object, so it is closed only on an explicit dispose
+                    // and not from the finalizer.
+                    if (disposing)
                     {
-                        _waitableHandle.Close();
+                        if (_waitableHandle != null)
+                        {
+                            _waitableHandle.Close();
+                        }
                     }
+                    if (_queueHandle != System.IntPtr.Zero)
+                    {
+                        PRIRONOR.Spectra.DdkWrapper.NativeMethods.CloseMsgQueue(_queueHandle);
+                        // Clearing the handle makes Valid report false after disposal.
+                        _queueHandle = IntPtr.Zero;
+                    }
+                    _disposed = true;
                 }
-                if (_queueHandle != System.IntPtr.Zero)
-                {
-                    PRIRONOR.Spectra.DdkWrapper.NativeMethods.CloseMsgQueue(_queueHandle);
-                    // Clearing the handle makes Valid report false after disposal.
-                    _queueHandle = IntPtr.Zero;
-                }
-                _disposed = true;
             }
         }
 
