@@ -76,7 +76,7 @@ namespace PRIRONOR.Spectra.DdkWrapper
             return _buffer;
         }
 
-        public int BindigIndex
+        public int BindingIndex
         {
             get { return BitConverter.ToInt32(_buffer, 0); }
             set { BitConverter.GetBytes(value).CopyTo(_buffer, 0); }

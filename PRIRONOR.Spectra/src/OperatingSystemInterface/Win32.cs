@@ -524,9 +524,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
 
     private static IntPtr OpenDriverHandle()
     {
-      const string ndisDevice = "UIO1:";
-
-      IntPtr result = NativeMethods.CreateFile(ndisDevice,
+      IntPtr result = NativeMethods.CreateFile(NativeConstants.NDISUIO_DEVICE_NAME,
         NativeEnums.FileAccess.All,
         NativeEnums.ShareMode.None,
         IntPtr.Zero,
@@ -567,7 +565,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
         int index = 0;
         do
         {
-          queryBindingStruct.BindigIndex = index++;
+          queryBindingStruct.BindingIndex = index++;
 
           int returned;
           result = NativeMethods.DeviceIoControl(ndisHandle,
