@@ -51,7 +51,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
             }
             // Example: pin 3 with size 2 covers pins 3 and 4 and is accepted. Pin 3 with size 3
             // would reach pin 5 and is rejected.
-            if ((_pinId + _size - 1) > (4))
+            if ((_pinId + _size - 1) > 4)
             {
                 throw new FtdiException("Failed to open device for pin " + _pinId + " (" + _size + " GPIOs). Pin Id + size must be between 1 and 4.");
             }
@@ -100,10 +100,10 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
 
         static bool LockFtdi()
         {
-            // -1 waits forever. Only 0 (the mutex was acquired) counts as locked; any other result
-            // makes the caller skip the native call.
-            int result = DdkWrapper.NativeMethods.WaitForSingleObject(mutexFtdi, -1);
-            return result == 0;
+            // Waits forever. Only WAIT_OBJECT_0 (the mutex was acquired) counts as locked; any other
+            // result makes the caller skip the native call.
+            int result = DdkWrapper.NativeMethods.WaitForSingleObject(mutexFtdi, System.Threading.Timeout.Infinite);
+            return result == DdkWrapper.NativeConstants.WAIT_OBJECT_0;
         }
 
         static void ReleaseFtdi()
@@ -212,12 +212,12 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
                     // Rewrites the unchanged cached byte, so the device is in CBUS bit-bang mode
                     // with the cached directions before FT_GetBitMode reads.
                     NativeMethods.FT_STATUS status = ModifyBits(0, 0);
-                    if (status == 0)
+                    if (status == NativeMethods.FT_STATUS.FT_OK)
                     {
                         status = NativeMethods.FT_GetBitMode(_hFtdi, ref value);
 
                     }
-                    if (status != 0)
+                    if (status != NativeMethods.FT_STATUS.FT_OK)
                     {
                         value = 0;
                     }
@@ -243,9 +243,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
         {
             get
             {
-                int result = 0;
-
-                return result;
+                return 0;
             }
         }
 
@@ -253,9 +251,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
         {
             get
             {
-                int result = 0;
-
-                return result;
+                return 0;
             }
             set
             {
@@ -266,9 +262,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
         {
             get
             {
-                int result = 0;
-
-                return result;
+                return 0;
             }
             set
             {
@@ -279,9 +273,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
         {
             get
             {
-                int result = 0;
-
-                return result;
+                return 0;
             }
         }
 
@@ -290,9 +282,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
             get
             {
                 // Also used as the bit mask for the range. Size 1 gives 1; size 4 gives 15.
-                int result = (1 << _size) - 1;
-
-                return result;
+                return (1 << _size) - 1;
             }
         }
 
@@ -300,9 +290,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
         {
             get
             {
-                int result = 0;
-
-                return result;
+                return 0;
             }
             set
             {
@@ -377,7 +365,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
                     {
                         // int.MaxValue milliseconds is roughly 24.8 days. A timeout or failure
                         // ends the wait with None.
-                        if (DdkWrapper.NativeMethods.WaitForSingleObject(_hWait, int.MaxValue) == 0)
+                        if (DdkWrapper.NativeMethods.WaitForSingleObject(_hWait, int.MaxValue) == DdkWrapper.NativeConstants.WAIT_OBJECT_0)
                         {
                             DdkWrapper.NativeMethods.ResetEvent(_hWait);
 
@@ -524,10 +512,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
         /// </summary>
         internal static FtdiGpioControl Get(string serialNumber, int pinId, int size)
         {
-            FtdiGpioControl controler;
-
-            controler = new FtdiGpioControl(serialNumber, pinId, size);
-            return controler;
+            return new FtdiGpioControl(serialNumber, pinId, size);
         }
 
         #endregion        
