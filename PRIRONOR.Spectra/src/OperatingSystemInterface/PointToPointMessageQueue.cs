@@ -3,6 +3,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
     using System;
     using System.Diagnostics.CodeAnalysis;
     using System.Runtime.InteropServices;
+    using System.Threading;
 
     internal class PointToPointMessageQueue : IDisposable
     {
@@ -99,7 +100,6 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
         {
             get
             {
-                SystemWaitHandle retVal;
                 // The lock makes concurrent callers share one wait handle instead of each creating
                 // one.
                 lock (this)
@@ -108,9 +108,8 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
                     {
                         _waitableHandle = new PointToPointMessageQueueWaitHandle(_queueHandle);
                     }
-                    retVal = _waitableHandle;
+                    return _waitableHandle;
                 }
-                return retVal;
             }
         }
 
@@ -136,8 +135,8 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
             int count)
         {
             MessageFlags flags;
-            // A timeout of -1 waits with no time limit.
-            return (InternalRead(buffer, count, -1, out flags));
+            // An infinite timeout waits with no time limit.
+            return (InternalRead(buffer, count, Timeout.Infinite, out flags));
         }
 
         [SuppressMessage("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode", Justification = "Reserved for future use")]
@@ -146,7 +145,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
             int count,
             out PointToPointMessageQueue.MessageFlags flags)
         {
-            return (InternalRead(buffer, count, -1, out flags));
+            return (InternalRead(buffer, count, Timeout.Infinite, out flags));
         }
 
         [SuppressMessage("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode", Justification = "Reserved for future use")]
@@ -164,7 +163,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
             byte[] buffer,
             int count)
         {
-            InternalWrite(buffer, count, -1, PointToPointMessageQueue.MessageFlags.None);
+            InternalWrite(buffer, count, Timeout.Infinite, PointToPointMessageQueue.MessageFlags.None);
         }
 
         [SuppressMessage("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode", Justification = "Reserved for future use")]
@@ -173,7 +172,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
             int count,
             MessageFlags flags)
         {
-            InternalWrite(buffer, count, -1, flags);
+            InternalWrite(buffer, count, Timeout.Infinite, flags);
         }
 
         [SuppressMessage("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode", Justification = "Reserved for future use")]
@@ -188,13 +187,13 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
 
         public bool Wait()
         {
-            return Wait(-1);
+            return Wait(Timeout.Infinite);
         }
 
         public bool Wait(int timeout)
         {
             // This returns false when the timeout passes with no message, and waits without a
-            // limit when it is -1.
+            // limit when it is Timeout.Infinite.
             return WaitableHandle.WaitOne(timeout, false);
         }
 

@@ -14,7 +14,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
         /// <summary>
         /// Return value from WaitXXX methods if they timeout.
         /// </summary>
-        public const int WaitTimeout = 258;
+        public const int WaitTimeout = NativeConstants.WAIT_TIMEOUT;
 
         /// <summary>
         /// Blocks the current thread until the current <see cref="WaitHandle"/>
@@ -44,14 +44,14 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
 
             // The handle is read at call time. After a derived Close replaces it with
             // InvalidHandle, the native wait is given that value.
-            int nativeError = NativeMethods.WaitForSingleObject(this.Handle, millisecondsTimeout);
+            int waitResult = NativeMethods.WaitForSingleObject(this.Handle, millisecondsTimeout);
 
             // Only a signaled object counts as success.
-            if (nativeError == 0)
+            if (waitResult == NativeConstants.WAIT_OBJECT_0)
                 return true;
 
-            // Any result other than 0 returns false without an exception: WaitTimeout, an
-            // abandoned wait, or a failed wait.
+            // Any other result returns false without an exception: WaitTimeout, an abandoned wait,
+            // or a failed wait.
             return false;
         }
 
@@ -107,12 +107,10 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
             // is the index of the signaled handle, e.g. 2 when waitHandles[2] fires first.
             int returnValue = NativeMethods.WaitForMultipleObjects(nativeHandles.Length, nativeHandles, false, millisecondsTimeout);
 
-            // -1 is the native failure result. Every other value, including abandoned results and
-            // WaitTimeout (258), goes back to the caller unchanged.
-            if (returnValue == -1)
+            // WAIT_FAILED is the native failure result. Every other value, including abandoned
+            // results and WaitTimeout, goes back to the caller unchanged.
+            if (returnValue == NativeConstants.WAIT_FAILED)
                 ExceptionTranslator.ThrowFromLastWin32Error();
-            else if (returnValue == WaitTimeout)
-                return returnValue;
 
             return returnValue;
         }
