@@ -38,11 +38,11 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
             {
                 bool enabled;
                 bool support;
-                int speed;
-                int res;
+                int min;
+                int max;
 
                 // This info call fills four values, and only the support flag is used here.
-                NativeMethods.OssBacklightInfo(out enabled, out support, out speed, out res);
+                NativeMethods.OssBacklightInfo(out enabled, out support, out min, out max);
                 return support;
             }
         }
@@ -136,11 +136,11 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
 
                 bool enabled;
                 bool support;
-                int speed;
-                int res;
+                int min;
+                int max;
 
-                NativeMethods.OssBacklightInfo(out enabled, out support, out speed, out res);
-                return speed;
+                NativeMethods.OssBacklightInfo(out enabled, out support, out min, out max);
+                return min;
             }
         }
         
@@ -153,11 +153,11 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
             {
                 bool enabled;
                 bool support;
-                int speed;
-                int res;
+                int min;
+                int max;
 
-                NativeMethods.OssBacklightInfo(out enabled, out support, out speed, out res);
-                return res;
+                NativeMethods.OssBacklightInfo(out enabled, out support, out min, out max);
+                return max;
             }
         }
     }
