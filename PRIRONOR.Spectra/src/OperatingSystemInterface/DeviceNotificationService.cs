@@ -49,10 +49,8 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
             this._deviceMonitor.NetworkAdapterChanged += this.OnNetworkAdapterChanged;
             this._deviceMonitor.Start(DeviceClass.UsbPnpDevice, reportExistingDevices);
             this._deviceMonitor.Start(DeviceClass.Ftdi, reportExistingDevices);
-            // The two extra values are both 400; converting through TimeSpan yields the whole
-            // number 400 in milliseconds.
-            this._deviceMonitor.Start(DeviceClass.UsbFunctionSerialCable, reportExistingDevices,
-                (int)TimeSpan.FromMilliseconds(400.0).TotalMilliseconds, (int)TimeSpan.FromMilliseconds(400.0).TotalMilliseconds);
+            // The serial cable is debounced by 400 ms on attach and on detach.
+            this._deviceMonitor.Start(DeviceClass.UsbFunctionSerialCable, reportExistingDevices, 400, 400);
             // Network status is monitored through the same monitor, so StopListener ends it along
             // with the device classes.
             this._deviceMonitor.StartNetworkStatus(reportExistingDevices);

@@ -17,8 +17,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
 
                 if (DdkWrapper.NativeMethods.OssTouchDriverVersion(out major, out minor, out revision, out build))
                 {
-                    Version osTouchDriverVersion = new Version(major, minor, revision, build);
-                    return osTouchDriverVersion;
+                    return new Version(major, minor, revision, build);
                 }
 
                 return new Version(0, 0, 0, 0);
@@ -36,8 +35,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
 
                 if (DdkWrapper.NativeMethods.OssTouchConfigurationVersion(out major, out minor, out revision, out build))
                 {
-                    Version osTouchConfigurationVersion = new Version(major, minor, revision, build);
-                    return osTouchConfigurationVersion;
+                    return new Version(major, minor, revision, build);
                 }
 
                 return new Version(0, 0, 0, 0);
@@ -55,8 +53,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
 
                 if (DdkWrapper.NativeMethods.OssTouchFirmwareVersion(out major, out minor, out revision, out build))
                 {
-                    Version osTouchFirmwareVersion = new Version(major, minor, revision, build);
-                    return osTouchFirmwareVersion;
+                    return new Version(major, minor, revision, build);
                 }
 
                 return new Version(0, 0, 0, 0);
@@ -74,8 +71,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
 
                 if (DdkWrapper.NativeMethods.OssTouchBootloaderVersion(out major, out minor, out revision, out build))
                 {
-                    Version osTouchBootloaderVersion = new Version(major, minor, revision, build);
-                    return osTouchBootloaderVersion;
+                    return new Version(major, minor, revision, build);
                 }
 
                 return new Version(0, 0, 0, 0);
@@ -93,8 +89,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
 
                 if (DdkWrapper.NativeMethods.OssTouchHardwareVersion(out major, out minor, out revision, out build))
                 {
-                    Version osTouchHardwareVersion = new Version(major, minor, revision, build);
-                    return osTouchHardwareVersion;
+                    return new Version(major, minor, revision, build);
                 }
 
                 return new Version(0, 0, 0, 0);

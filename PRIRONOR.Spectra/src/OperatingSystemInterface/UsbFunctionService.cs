@@ -51,9 +51,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
                 }
                 
                 // The collection holds only the number of layouts the call reported.
-                Collection<int> result = new Collection<int>(availableLayouts.Take(numberOfAvailableLayouts).ToList());
-
-                return result;
+                return new Collection<int>(availableLayouts.Take(numberOfAvailableLayouts).ToList());
             }
         }
 
