@@ -56,7 +56,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
             HexList = 27,
             HexList2 = 28,
             HexList3 = 29,
-            HextListSeparator = 30,
+            HexListSeparator = 30,
             LineBreakOpt = 31,
             LineBreakOpt2 = 32,
             LineBreakOrNewlineOpt = 33,
@@ -76,7 +76,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
             Semi = 4,
             BeginKey = 5,
             Comma = 6,
-            CommertialAt = 7,
+            CommercialAt = 7,
             Delete = 8,
             EndKey = 9,
             Equals = 10,
@@ -87,7 +87,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
             Linebreak = 15,
             Newline = 16,
             StringLiteral = 17,
-            TypeDinary = 18,
+            TypeBinary = 18,
             TypeDword = 19,
             Typemultisz = 20,
             Data = 21,
@@ -95,7 +95,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
             DeleteKeyOpt = 23,
             Header = 24,
             HexList = 25,
-            Hextlistseparator = 26,
+            Hexlistseparator = 26,
             Key = 27,
             KeyAndValue = 28,
             KeyCollectionOpt = 29,
@@ -291,15 +291,13 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
 
                 case ProductionIndex.KeyNameHive: // KeyName ::= hive
                     // An unknown hive name throws KeyNotFoundException from the lookup table.
-                    RegistryKeyEntry newKeyNameHive = new RegistryKeyEntry(RegistryOperation.Add, string.Empty, Constants.HiveNameToEnum[r.GetData<string>(0)]);
-                    result = newKeyNameHive;
+                    result = new RegistryKeyEntry(RegistryOperation.Add, string.Empty, Constants.HiveNameToEnum[r.GetData<string>(0)]);
                     break;
 
                 case ProductionIndex.KeyNameHiveAndLiteral: // KeyName ::= hive keynameliteral
                     // Leading backslashes are trimmed so the name is relative to the hive root,
                     // for example "\SOFTWARE\X" becomes "SOFTWARE\X".
-                    RegistryKeyEntry newKeyNameHiveAndLiteral = new RegistryKeyEntry(RegistryOperation.Add, r.GetData<string>(1).TrimStart(Constants.BackSlash), Constants.HiveNameToEnum[r.GetData<string>(0)]);
-                    result = newKeyNameHiveAndLiteral;
+                    result = new RegistryKeyEntry(RegistryOperation.Add, r.GetData<string>(1).TrimStart(Constants.BackSlash), Constants.HiveNameToEnum[r.GetData<string>(0)]);
                     break;
 
                 #endregion
@@ -307,9 +305,9 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
                 #region ValueCollectionOpt
 
                 case ProductionIndex.ValueCollectionOpt: // ValueCollectionOpt ::= ValueCollectionOpt Value Nlopt
-                    List<RegistryValueEntry> valueCollectionOpt1 = r.GetData<List<RegistryValueEntry>>(0);
+                    List<RegistryValueEntry> valueCollection = r.GetData<List<RegistryValueEntry>>(0);
                     RegistryValueEntry value = r.GetData<RegistryValueEntry>(1);
-                    result = valueCollectionOpt1.CreateOrAdd(value);
+                    result = valueCollection.CreateOrAdd(value);
                     break;
 
                 #endregion
@@ -317,18 +315,18 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
                 #region Value
 
                 case ProductionIndex.Value: // Value ::= StringLiteral '=' Data
-                    RegistryValueEntry value1 = r.GetData<RegistryValueEntry>(2);
+                    RegistryValueEntry namedValue = r.GetData<RegistryValueEntry>(2);
                     // The name is set after the data reduction, because Data productions build
                     // entries with an empty name.
-                    value1.Name = r.GetUnquotedString(0);
-                    result = value1;
+                    namedValue.Name = r.GetUnquotedString(0);
+                    result = namedValue;
                     break;
 
                 case ProductionIndex.DefaultValueOpt: // DefaultValueOpt ::= '@' '=' Data
-                    RegistryValueEntry defaultValueOpt1 = r.GetData<RegistryValueEntry>(2);
+                    RegistryValueEntry defaultValue = r.GetData<RegistryValueEntry>(2);
                     // An empty name addresses the key's default value, written as '@' in the file.
-                    defaultValueOpt1.Name = string.Empty;
-                    result = defaultValueOpt1;
+                    defaultValue.Name = string.Empty;
+                    result = defaultValue;
                     break;
 
                 #endregion
@@ -381,9 +379,8 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
                     break;
 
                 case ProductionIndex.StringList2: // StringList ::= Stringliteral
-                    string stringListStringliteral1 = r.GetUnquotedString(0);
                     // Passing null makes CreateOrAdd start a new list holding this single string.
-                    result = ListExtensions.CreateOrAdd<string>(null, stringListStringliteral1);
+                    result = ListExtensions.CreateOrAdd<string>(null, r.GetUnquotedString(0));
 
                     break;
 
@@ -398,8 +395,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
                     break;
 
                 case ProductionIndex.HexList2: // HexList ::= Hexliteral
-                    byte hexListHexliteral1 = r.GetByte(0);
-                    result = ListExtensions.CreateOrAdd<byte>(null, hexListHexliteral1);
+                    result = ListExtensions.CreateOrAdd<byte>(null, r.GetByte(0));
 
                     break;
 
@@ -429,7 +425,7 @@ namespace PRIRONOR.Spectra.OperatingSystemInterface
 
                 #region ListSeparator
 
-                case ProductionIndex.HextListSeparator:
+                case ProductionIndex.HexListSeparator:
                     break;
 
                 #endregion
