@@ -155,20 +155,20 @@ namespace PRIRONOR.Spectra.DeviceTools.OptionalComponentsInstaller
             while (component == null)
             {
                 Console.Write(StringHelper.Format("\n'0'-'{0}' = install component, '{1}' = exit, '{2}' = factory reset, '{3}' = reboot,\n'{4}' = list installed: ", _optionalComponents.Count - 1, ExitString, FactoryResetString, RebootString, ListInstalledString));
-                var index = Console.ReadLine();
+                var input = Console.ReadLine();
                 // A null line means standard input has ended, so it is treated like the exit
                 // command to avoid looping forever.
-                if (index == null || index.Equals(ExitString))
+                if (input == null || input.Equals(ExitString))
                 {
                     return null;
                 }
 
-                if (index.Equals(RebootString))
+                if (input.Equals(RebootString))
                 {
                     ExecuteReboot();
                 }
 
-                if (index.Equals(FactoryResetString))
+                if (input.Equals(FactoryResetString))
                 {
                     ExecuteFactoryReset();
                 }
@@ -176,7 +176,7 @@ namespace PRIRONOR.Spectra.DeviceTools.OptionalComponentsInstaller
                 // Only 'l' skips the number parse; after 'r' or 'f' the letter still reaches
                 // uint.Parse and prints the wrong-format message, unless the device has already
                 // gone down.
-                if (index.Equals(ListInstalledString))
+                if (input.Equals(ListInstalledString))
                 {
                     ExecuteListInstalled();
                 }
@@ -188,7 +188,7 @@ namespace PRIRONOR.Spectra.DeviceTools.OptionalComponentsInstaller
                         // negative input lands in the catch like any other bad entry; values above
                         // int.MaxValue wrap negative on the cast and then fail the list index,
                         // also caught.
-                        var selectedIndex = (int)uint.Parse(index);
+                        var selectedIndex = (int)uint.Parse(input);
                         // An index at or past Count throws here and is reported as wrong input, so
                         // the loop keeps asking until a valid index or exit.
                         component = _optionalComponents[selectedIndex];
